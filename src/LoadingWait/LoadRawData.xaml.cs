@@ -38,13 +38,9 @@ namespace WelteTra.Components.LoadingWait
         {
             if (isAutoReport)
             {
-                _cancellationTokenSource = new CancellationTokenSource();
                 // Simulated progress runs only when isAutoReport is set; every other path checks
-                // the token source for null.
-                _autoReportTask = Task.Run(() =>
-                {
-                    AutoReportProcess();
-                },_cancellationTokenSource.Token);
+                // the token source for null. DoWork starts it, once SetMaxnum has set the maximum.
+                _cancellationTokenSource = new CancellationTokenSource();
             }
         }
         void AutoReportProcess()
@@ -166,6 +162,13 @@ namespace WelteTra.Components.LoadingWait
             this.m_bgWorker.DoWork -= workHandler;
             this.m_bgWorker.DoWork += workHandler;
             this.m_bgWorker.RunWorkerAsync();
+            if (_cancellationTokenSource != null)
+            {
+                _autoReportTask = Task.Run(() =>
+                {
+                    AutoReportProcess();
+                },_cancellationTokenSource.Token);
+            }
         }
         /// <summary>
         /// Set this before work starts; the auto-report loop bounds itself by this maximum.
