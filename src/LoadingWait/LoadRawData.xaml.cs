@@ -75,8 +75,8 @@ namespace WelteTra.Components.LoadingWait
             catch (OperationCanceledException) { }
         }
         /// <summary>
-        /// The worker is cancelled before the auto task is awaited; the token source is disposed
-        /// last because the task still reads it.
+        /// The worker and the auto task are cancelled before the task is awaited; the token source
+        /// is disposed last because the task still reads it.
         /// </summary>
         private async void LoadRawData_Closed(object sender, EventArgs e)
         {
@@ -86,6 +86,7 @@ namespace WelteTra.Components.LoadingWait
                 this.m_bgWorker.Dispose();
                 this.m_bgWorker = null;
             }
+            _cancellationTokenSource?.Cancel();
             if (_autoReportTask!=null)
             {
                 await _autoReportTask;
@@ -140,11 +141,11 @@ namespace WelteTra.Components.LoadingWait
 
         /// <summary>
         /// The result is stored before closing so the caller can read it once the window has
-        /// closed.
+        /// closed; a run that the work handler marks cancelled leaves it null.
         /// </summary>
         private void M_bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            this.Result = e.Result;
+            this.Result = e.Cancelled ? null : e.Result;
             this.Close();
         }
         /// <summary>
