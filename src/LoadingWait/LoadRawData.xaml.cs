@@ -111,12 +111,12 @@ namespace WelteTra.Components.LoadingWait
                 // Milliseconds per real progress unit times the gap between fake and real values
                 // gives the next step interval, capped at 5000 ms. For example, 4000 ms at a real
                 // value of 8 gives 500 ms per unit; a gap of 3 gives 1500 ms.
-                var aElapsedMilliseconds = sw.Elapsed.TotalMilliseconds;
-                if (aElapsedMilliseconds != 0)
+                var elapsedMilliseconds = sw.Elapsed.TotalMilliseconds;
+                if (elapsedMilliseconds != 0)
                 {
                     // This uses the previous real value, before the new one is stored below.
-                    var aSpareProgressValue = aElapsedMilliseconds / _realReportValue;
-                    var estimateExecuteDuration = Math.Abs(previousAutoReportValue - _realReportValue) * aSpareProgressValue;
+                    var millisecondsPerUnit = elapsedMilliseconds / _realReportValue;
+                    var estimateExecuteDuration = Math.Abs(previousAutoReportValue - _realReportValue) * millisecondsPerUnit;
                     _autoReportDuration = Math.Min((int)Math.Floor(estimateExecuteDuration),5000);
                 }
                 // The stopwatch starts on the first report, so the first estimate is skipped while
