@@ -73,11 +73,11 @@ namespace WelteTra.Components.WPF.View
             set
             {
                 _imagePath = value;
-                ///使用默认图片
+                //使用默认图片
                 if (string.IsNullOrEmpty(value))
                 {
                     this.HasTransition = false;
-                    Img.Source = new BitmapImage(new Uri($"pack://application:,,,/Resources/tran.png"));
+                    Img.Source = new BitmapImage(new Uri("pack://application:,,,/Resources/tran.png"));
                     this.centerBorder.BorderBrush = null;
                     return;
                 }
